@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GameOverView : MonoBehaviour
+{
+	/// <summary>
+	/// Delegates to the scene director, which owns game state and reset.
+	/// </summary>
+	public void NewGame() {
+		GameSceneDirector.instance.RestartGame();
+	}
+}
