@@ -120,7 +120,7 @@ public class DailyPuzzle : MonoBehaviour
 			t += Time.deltaTime;
 			timeUntilNextBump -= Time.deltaTime;
 
-			if(timeUntilNextBump <= 0) {
+			if(timeUntilNextBump <= 0 && letterToBump < letters.Length) {
 				Debug.Log("bumpin': " + letterToBump);
 				letters[letterToBump].UnlockDummy();
 				letters[letterToBump].Bump(bumpDuration);
@@ -144,7 +144,7 @@ public class DailyPuzzle : MonoBehaviour
 			t += Time.deltaTime;
 			timeUntilNextBump -= Time.deltaTime;
 
-			if(timeUntilNextBump <= 0) {
+			if(timeUntilNextBump <= 0 && letterToBump < letters.Length) {
 				letters[letterToBump].Lock();
 				letters[letterToBump].Bump(bumpDuration);
 				letterToBump++;

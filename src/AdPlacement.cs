@@ -1,0 +1,5 @@
+public enum AdPlacement
+{
+	banner,
+	interstitial
+}
