@@ -36,8 +36,7 @@ namespace Host
             PlayerPrefs.Load(prefsPath);
             scenes.Register();
             SceneManager.LoadScene("Menu");
-            Frames(1);
-            Frames(1);
+            Frames(2);
         }
 
         public string SceneName => SceneManager.GetActiveScene().name;

@@ -27,7 +27,15 @@ namespace UnityEngine.UI
         {
             readonly List<Action> listeners = new List<Action>();
             public void AddListener(Action call) { listeners.Add(call); }
-            public void Invoke() { foreach (Action call in listeners.ToArray()) call(); }
+            /// <summary>Calls each listener; an exception is logged and the next listener still runs.</summary>
+            public void Invoke()
+            {
+                foreach (Action call in listeners.ToArray())
+                {
+                    try { call(); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+            }
         }
     }
 }
