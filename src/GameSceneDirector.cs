@@ -600,8 +600,9 @@ public class GameSceneDirector : MonoBehaviour
             else
             {
                 // Tells the input side the drop was rejected because a full column's top card did
-                // not match.
+                // not match; the hidden overflow card is not resolved.
                 inputController.matchedFound = false;
+                return;
             }
         }
 

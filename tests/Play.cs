@@ -31,6 +31,24 @@ namespace Game.Tests
             return GameSceneDirector.instance;
         }
 
+        /// <summary>Saves column x holding the given cards from row 0 down.</summary>
+        protected static void Column(int x, params int[] values)
+        {
+            for (int y = 0; y < values.Length; y++)
+            {
+                PlayerPrefs.SetInt((8 * x + y).ToString(), values[y]);
+                PlayerPrefs.SetInt((8 * x + y) + "active", 1);
+            }
+        }
+
+        protected static void Hand(int drawn, int next, int drawnType = 0, int nextType = 0)
+        {
+            PlayerPrefs.SetInt("hand1", drawn);
+            PlayerPrefs.SetInt("hand0", next);
+            PlayerPrefs.SetInt("hand1type", drawnType);
+            PlayerPrefs.SetInt("hand0type", nextType);
+        }
+
         public void Dispose() { if (File.Exists(prefsPath)) File.Delete(prefsPath); }
     }
 }
