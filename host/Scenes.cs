@@ -23,7 +23,6 @@ namespace Host
         public ExperienceBar experienceBar;
         public Text[] howToPlayPages;
         public Text[] tutorialSteps;
-        public CameraBehaviour cameraBehaviour;
 
         public void Register()
         {
@@ -189,7 +188,7 @@ namespace Host
 
             director.tutorial = BuildTutorial(realCanvas, emptySlots);
 
-            cameraBehaviour = With<CameraBehaviour>(cam, c => { c.discardbutton = discardObject; c.topbar = topbar; });
+            With<CameraBehaviour>(cam, c => { c.discardbutton = discardObject; c.topbar = topbar; });
 
             GameObject redraw = Obj("ReDraw", null, -2.2f, -4.6f, 0);
             redraw.AddComponent<BoxCollider2D>();

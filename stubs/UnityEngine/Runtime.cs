@@ -35,7 +35,6 @@ namespace UnityEngine
         public static string GetString(string key) { return values.TryGetValue(key, out string v) ? v : ""; }
         public static void SetString(string key, string value) { values[key] = value; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteAll() { values.Clear(); }
 
         /// <summary>Reads the file at filePath, if there is one, and saves there from now on.</summary>
         public static void Load(string filePath)
