@@ -157,9 +157,7 @@ namespace UnityEngine
                 for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        bool engineField = t.Assembly == typeof(Engine).Assembly;
-                        if ((!f.IsPublic && !engineField) || f.DeclaringType == typeof(Transform) && !f.IsPublic) continue;
-                        if (f.DeclaringType == typeof(MonoBehaviour)) continue;
+                        if (!f.IsPublic && (t.Assembly != typeof(Engine).Assembly || t == typeof(Transform) || t == typeof(MonoBehaviour))) continue;
                         object v = f.GetValue(from);
                         if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
                         f.SetValue(to, v);
@@ -184,15 +182,9 @@ namespace UnityEngine
             building = wasBuilding;
             if (parent != null) copy.transform.SetParent(parent);
             copy.transform.localPosition = source.transform.localPosition;
-            foreach (GameObject child in ChildrenOf(source)) CloneObjects(child, copy.transform, map, pairs);
+            foreach (Transform child in source.transform.children.ToArray()) CloneObjects(child.gameObject, copy.transform, map, pairs);
             if (!source.activeSelf) { building = true; copy.SetActive(false); building = wasBuilding; }
             return copy;
-        }
-
-        static IEnumerable<GameObject> ChildrenOf(GameObject g)
-        {
-            foreach (GameObject d in g.transform.Hierarchy())
-                if (d.transform.parent == g.transform) yield return d;
         }
     }
 }
