@@ -160,11 +160,11 @@ public class DailyPuzzle : MonoBehaviour
 		Debug.Log("Unlocking random letter.");
 		UpdateLockedLetters();
 		// With one locked letter left, that unlock solves the puzzle; more than one picks a random
-		// letter.
+		// letter; none (already solved) unlocks nothing.
 		if(lockedLetters.Count > 1) {
 			int index = UnityEngine.Random.Range(0, lockedLetters.Count);
 			lockedLetters[index].Unlock();
-		} else {
+		} else if(lockedLetters.Count == 1) {
 			lockedLetters[0].Unlock();
 			CompletePuzzle();
 		}

@@ -96,6 +96,7 @@ namespace Game.Tests
         {
             Column(0, 1024);
             Column(1, 1024);
+            Column(2, 1024);
             Hand(1024, 1024);
             PlayerPrefs.SetString(GameSceneDirector.PLAYERPREFS_ID_DAILYPUZZLE, "merge");
             PlayerPrefs.SetString(GameSceneDirector.PLAYERPREFS_ID_DAILYPUZZLEPROGRESS, "me_g_");
@@ -116,6 +117,18 @@ namespace Game.Tests
             Assert.Contains("Daily puzzle: m e r g e", s);
             Assert.Contains("Daily puzzle solved!", s);
             Assert.Equal(1, PlayerPrefs.GetInt(GameSceneDirector.PLAYERPREFS_ID_DAILYPUZZLESTATUS));
+
+            // A 2048 with today's puzzle already solved unlocks nothing and is still logged.
+            d.hand[1].SetCardType(CardType.Normal);
+            d.hand[1].SetCardValue(1024);
+            var log = new System.IO.StringWriter();
+            System.IO.TextWriter stderr = System.Console.Error;
+            System.Console.SetError(log);
+            try { host.Run("drag 2"); s = host.Run("wait 4"); }
+            finally { System.Console.SetError(stderr); }
+            Assert.Equal("", Col(2));
+            Assert.Contains("Analytics event: reached_2048", log.ToString());
+            Assert.Equal("merge", PlayerPrefs.GetString(GameSceneDirector.PLAYERPREFS_ID_DAILYPUZZLEPROGRESS));
             Assert.Equal(0, Engine.ErrorCount);
         }
 
