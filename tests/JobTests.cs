@@ -124,7 +124,7 @@ namespace Game.Tests
             var log = new System.IO.StringWriter();
             System.IO.TextWriter stderr = System.Console.Error;
             System.Console.SetError(log);
-            try { host.Run("drag 2"); s = host.Run("wait 4"); }
+            try { host.Run("drag 2"); host.Run("wait 4"); }
             finally { System.Console.SetError(stderr); }
             Assert.Equal("", Col(2));
             Assert.Contains("Analytics event: reached_2048", log.ToString());
