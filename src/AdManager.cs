@@ -39,7 +39,8 @@ public class AdManager : MonoBehaviour
 
     void Awake()
     {
-        // The first instance becomes the shared one; any later copy destroys its own GameObject.
+        // The first instance becomes the shared one; any later copy destroys its own GameObject and
+        // initializes nothing.
         if (instance == null)
         {
             instance = this;
@@ -47,6 +48,7 @@ public class AdManager : MonoBehaviour
         else if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         DontDestroyOnLoad(this);
 
@@ -63,6 +65,11 @@ public class AdManager : MonoBehaviour
         // Each scene load is checked, so a banner can be restored whenever the Game scene opens
         // again.
         UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnSceneLoaded;
+    }
+
+    void OnDisable()
+    {
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
     }
 
     private void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
@@ -143,6 +150,10 @@ public class AdManager : MonoBehaviour
                     TryShowUndoAd();
                     break;
             }
+        }
+        else if (ad == AdPlacementID.undoVideo)
+        {
+            wantsToShowUndoVideo = false;
         }
         else
         {

@@ -27,8 +27,10 @@ public class GameManager : MonoBehaviour
 		DontDestroyOnLoad(this);
 
 
-		// Read once on startup; a missing or unknown stored value counts as enabled.
+		// Read once on startup and applied to the listener; a missing or unknown stored value
+		// counts as enabled.
 		audioEnabled = GetAudioEnabledStatus();
+		AudioListener.pause = !audioEnabled;
 	}
 
 	public void ToggleAudio() {

@@ -635,6 +635,11 @@ public class GameSceneDirector : MonoBehaviour
                 EnableColumn(activeColumnIndex);
             }
         }
+        else
+        {
+            UndoButton.SetActive(true);
+            UndoButton.StoreLastDroppedCard(newCard);
+        }
 
         SaveGameState();
         inputController.UpdateHighlightRects();

@@ -70,7 +70,6 @@ public class InputController : MonoBehaviour {
             StopCoroutine (idle);
         }
 
-        currentSlotHoveredOver = 0;
         transform.localScale = anchorScale;
 
         moveTowards = Camera.main.ScreenToWorldPoint (new Vector3 (Input.mousePosition.x, Input.mousePosition.y, 5f));
@@ -106,6 +105,7 @@ public class InputController : MonoBehaviour {
             return;
 
         }
+        currentSlotHoveredOver = 0;
 
         for (int i = 0; i < areas.Length; i++) {
             // On a tie, the last slot with the largest area wins.

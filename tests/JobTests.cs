@@ -121,13 +121,9 @@ namespace Game.Tests
             // A 2048 with today's puzzle already solved unlocks nothing and is still logged.
             d.hand[1].SetCardType(CardType.Normal);
             d.hand[1].SetCardValue(1024);
-            var log = new System.IO.StringWriter();
-            System.IO.TextWriter stderr = System.Console.Error;
-            System.Console.SetError(log);
-            try { host.Run("drag 2"); host.Run("wait 4"); }
-            finally { System.Console.SetError(stderr); }
+            string log = Logged(() => { host.Run("drag 2"); host.Run("wait 4"); });
             Assert.Equal("", Col(2));
-            Assert.Contains("Analytics event: reached_2048", log.ToString());
+            Assert.Contains("Analytics event: reached_2048", log);
             Assert.Equal("merge", PlayerPrefs.GetString(GameSceneDirector.PLAYERPREFS_ID_DAILYPUZZLEPROGRESS));
             Assert.Equal(0, Engine.ErrorCount);
         }
@@ -173,6 +169,14 @@ namespace Game.Tests
             Assert.Contains("Drawn card: 2   Next: 4", s);
             Assert.Contains("Undo: off", s);
             Assert.Equal(0, PlayerPrefs.GetInt("1active"));
+
+            // A card placed on an empty column is the one taken back.
+            host.Run("drag 0");
+            host.Run("drag 1");
+            s = host.Run("click undo");
+            Assert.Equal("64 2", Col(0));
+            Assert.Equal("", Col(1));
+            Assert.Contains("Drawn card: 4", s);
             Assert.Equal(0, Engine.ErrorCount);
         }
 

@@ -19,7 +19,8 @@ namespace Game.Tests
             host.Run("drag 0");
             Assert.True((AudienceNetwork.AdView)Banner());
 
-            string menu = host.Run("click menu");
+            string menu = null;
+            Assert.DoesNotContain("Initialized Monetization SDK", Logged(() => menu = host.Run("click menu")));
             Assert.Equal("Menu", host.SceneName);
             Assert.False((AudienceNetwork.AdView)Banner());
             Assert.Contains("[new game]", menu);
@@ -49,6 +50,7 @@ namespace Game.Tests
 
             Restart();
             Assert.Contains("[sound off]", host.Screen());
+            Assert.True(AudioListener.pause);
             string after = host.Run("click play");
             Func<string, string> saved = s => s.Substring(0, s.IndexOf("   Undo"));
             Assert.Equal(saved(before), saved(after));

@@ -49,6 +49,17 @@ namespace Game.Tests
             PlayerPrefs.SetInt("hand0type", nextType);
         }
 
+        /// <summary>What the game logs while the action runs.</summary>
+        protected static string Logged(Action action)
+        {
+            var log = new StringWriter();
+            TextWriter stderr = Console.Error;
+            Console.SetError(log);
+            try { action(); }
+            finally { Console.SetError(stderr); }
+            return log.ToString();
+        }
+
         public void Dispose() { if (File.Exists(prefsPath)) File.Delete(prefsPath); }
     }
 }

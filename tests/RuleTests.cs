@@ -108,6 +108,19 @@ namespace Game.Tests
             d.EnableColumn(1);
             Assert.NotEqual(start, host.Run("drag 1"));
             Assert.True(d.cards[1, 0].visible);
+
+            // Let go with only a sliver over column 3: the card goes where the highlight last stood.
+            Card card = d.hand[1];
+            card.gameObject.SendMessage("OnMouseDown");
+            Rect over = input.currentHighlightRects[2], sliver = input.currentHighlightRects[3];
+            foreach (Vector3 at in new[] { new Vector3(over.x, over.y, 0), new Vector3(sliver.x, sliver.yMax - 0.005f, 0) })
+            {
+                Input.mousePosition = Camera.main.WorldToScreenPoint(at + new Vector3(0.35f, -0.9f, 0));
+                card.gameObject.SendMessage("OnMouseDrag");
+            }
+            card.gameObject.SendMessage("OnMouseUp");
+            Assert.True(d.cards[2, 0].visible);
+            Assert.False(d.cards[0, 0].visible);
         }
 
         static int Interval(GameSceneDirector d) => (int)typeof(GameSceneDirector)

@@ -38,6 +38,7 @@ namespace UnityEngine
             foreach (GameObject g in objects.ToArray()) DestroyHierarchy(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear();
             pendingScene = null; activeScene = ""; frame = 0; time = 0; ErrorCount = 0;
+            AudioListener.pause = false;
             SceneManager.ClearHandlers();
             Input.EndFrame();
         }
