@@ -105,7 +105,6 @@ public class InputController : MonoBehaviour {
             return;
 
         }
-        currentSlotHoveredOver = 0;
 
         for (int i = 0; i < areas.Length; i++) {
             // On a tie, the last slot with the largest area wins.
