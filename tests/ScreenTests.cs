@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MoreJobTests : Play
+    public class ScreenTests : Play
     {
         static object Banner() => typeof(AdManager).GetField("adView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AdManager.instance);
 

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class JobTests : Play
+    public class BoardTests : Play
     {
         GameSceneDirector d => GameSceneDirector.instance;
 
