@@ -804,9 +804,7 @@ public class GameSceneDirector : MonoBehaviour
     {
         for (int i = 0; i < cardsPerColumn; i++)
         {
-            Vector2 coord;
-            coord = new Vector2(column, i);
-            Card card = cards[(int)coord.x, (int)coord.y];
+            Card card = cards[column, i];
             card.SetCardValue(marketingCards[i]);
 
             if (marketingCards[i] == 0)

@@ -14,13 +14,13 @@ public class InputController : MonoBehaviour {
     int currentSlotHoveredOver;
     Vector3 anchorScale;
     Transform highlight;
-    Transform goRectTwo;
+    Transform cardTransform;
     Vector2 horizontal;
     Vector2 vertical;
     AudioSource soundsource;
     float maxIntersectArea;
     float timeSinceLastUserInteraction;
-    Rect twoRect;
+    Rect cardRect;
     Vector3 moveTowards;
     float cardMovementBackToPileDuration = .1f;
     float idleTimeout = 2f;
@@ -83,16 +83,13 @@ public class InputController : MonoBehaviour {
             GameSceneDirector.instance.hand [1].dropShadow.gameObject.SetActive (true);
         }
         // Intersect calculation
-        float[] areas = new float[5];
+        float[] areas = new float[currentHighlightRects.Length];
 
-        goRectTwo = GameSceneDirector.instance.hand [1].transform;
-        twoRect = new Rect(goRectTwo.position.x, goRectTwo.position.y, goRectTwo.localScale.x, goRectTwo.localScale.y);
-
-		float darea;
+        cardTransform = GameSceneDirector.instance.hand [1].transform;
+        cardRect = new Rect(cardTransform.position.x, cardTransform.position.y, cardTransform.localScale.x, cardTransform.localScale.y);
 
         for (int i = 0; i < currentHighlightRects.Length; i++) {
-			darea = PreIntersect(twoRect, currentHighlightRects[i]);
-            areas[i] = darea;
+            areas[i] = PreIntersect(cardRect, currentHighlightRects[i]);
         }
 
         maxIntersectArea = Mathf.Max (areas);

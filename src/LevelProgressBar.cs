@@ -63,7 +63,7 @@ public class LevelProgressBar : MonoBehaviour {
 
     void UpdateProgressBar () {
         // Example: 30 of 120 XP gives an x scale of 0.25.
-        float scale = (float)currentXP / (float)leveldatabase.GetXpRequiredToLevelUpFromLevel (currentLevel);
+        float scale = (float)currentXP / leveldatabase.GetXpRequiredToLevelUpFromLevel (currentLevel);
         progressBarRect.localScale = new Vector3(scale, 1, 0);
     }
 

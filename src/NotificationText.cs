@@ -46,13 +46,13 @@ public class NotificationText : MonoBehaviour {
 
             rt.anchoredPosition = targetPos;
 
-            Color t1 = originalMessageColor;
-            t1.a = Mathf.Lerp (1f, 0, t / duration);
-            message.color = t1;
+            Color messageColor = originalMessageColor;
+            messageColor.a = Mathf.Lerp (1f, 0, t / duration);
+            message.color = messageColor;
 
-            Color t2 = originalBackgroundColor;
-            t2.a = Mathf.Lerp (originalBackgroundColor.a, 0, t / duration);
-            image.color = t2;
+            Color backgroundColor = originalBackgroundColor;
+            backgroundColor.a = Mathf.Lerp (originalBackgroundColor.a, 0, t / duration);
+            image.color = backgroundColor;
 
             yield return null;
         }

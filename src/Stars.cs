@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class Stars : MonoBehaviour {
 
-    public Image[] stars = new Image[5];
+    public Image[] stars = new Image[numStars];
     int starsActive;
 
     const int numStars = 5;

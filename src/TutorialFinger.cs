@@ -66,11 +66,11 @@ public class TutorialFinger : MonoBehaviour {
         yield return new WaitForSeconds(pause);
         while(t < duration) {
             t += Time.deltaTime;
-            Vector2 t1;
-            t1.x = Mathf.Lerp(screenOrigin.x, screenDestination.x, t / duration);
-            t1.y = Mathf.Lerp (screenOrigin.y, screenDestination.y, t / duration);
+            Vector2 position;
+            position.x = Mathf.Lerp(screenOrigin.x, screenDestination.x, t / duration);
+            position.y = Mathf.Lerp (screenOrigin.y, screenDestination.y, t / duration);
 
-            rt.anchoredPosition = t1;
+            rt.anchoredPosition = position;
             yield return null;
         }
 
