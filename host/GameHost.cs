@@ -117,11 +117,7 @@ namespace Host
             if (target == "discard") over = director.discard.transform.position;
             else if (target == "none") over = new Vector3(-2.6f, -4.8f, 0);
             else if (int.TryParse(target, out int column) && column >= 0 && column < director.cardColumns)
-            {
-                int bottom = 0;
-                while (bottom + 1 < director.cardsPerColumn && director.cards[column, bottom + 1].visible) bottom++;
-                over = director.cards[column, bottom].transform.position;
-            }
+                over = director.GetTransformForBottomCardInColumn(column).position;
             else return "drag takes a column 0-3, discard or none.";
 
             // InputController holds the card 0.35 left of and 0.9 above the finger.
